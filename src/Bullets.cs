@@ -98,6 +98,11 @@ public class Bullets : MonoBehaviour {
                             c.gameObject.GetComponentInParent<BehaviorDesigner.Runtime.Tactical.idleHuntMonsterController>().Damage((attrib.currAttack * temphurt));
                         }
                     }
+                    else if (c.gameObject.GetComponentInParent<monsterController>() != null)
+                    {
+                        c.gameObject.GetComponentInParent<monsterController>().reduceMonsterLife(attrib.currAttack * temphurt);
+                        c.gameObject.GetComponentInParent<monsterController>().spawnTxtEffect(attrib.currAttack * temphurt, temphurt);
+                    }
 
                     //reward handle
                     if (idleHeroGameManager.Instance.levelConfigs[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1].levelType == LEVEL_TYPE.TREASURE) {
@@ -173,6 +178,7 @@ public class Bullets : MonoBehaviour {
 	public void startSpearFly(Vector3 targetPos){
 
 		time = 0;
+		target = targetPos;
 
 		// 获取全程的运动时间
 		float t = Vector3.Distance (transform.position, targetPos) / speed;

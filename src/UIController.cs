@@ -318,7 +318,7 @@ public class UIController : MonoBehaviour
                 mainMunGrp.transform.Find("NameInputField").gameObject.SetActive(false);
                 mainMunGrp.transform.Find("playerName").gameObject.SetActive(true);
             }
-            mainMunGrp.transform.Find("playerName/playerNameTxt").gameObject.GetComponent<Text>().text = "玩家";
+            mainMunGrp.transform.Find("playerName/playerNameTxt").gameObject.GetComponent<Text>().text = idleHeroGameManager.Instance.gameStutasData.gameData.playerName;
             int index = 0;
             for (int i = 0; i < idleHeroGameManager.Instance.gameStutasData.gameData.unlockedSkinIDList.Count; i++)
             {
@@ -347,7 +347,7 @@ public class UIController : MonoBehaviour
 
         if (gamestateGrp.activeSelf)
         {
-
+            refreshFuryUI();
 
 
             if (idleHeroGameManager.Instance.isTeamBattlevel())

@@ -139,6 +139,28 @@ public class monsterController : MonoBehaviour
 
     public void judgeHeroPos()
     {
+        preHeroPos = idleHeroGameManager.Instance.currHero.transform.position;
+        if (!idleHeroGameManager.Instance.isGameStarted || attrib.currLife <= 0.0f)
+        {
+            return;
+        }
+        // A hit creature flees. One that is not passive closes in, running from beyond minWalkDistance
+        // and walking within it, and attacks within minAtkDistance; its attack clip calls attackHero.
+        float heroDistance = Vector3.Distance(transform.position, preHeroPos);
+        bool isAttacking = !isFleeing && attrib.monsterType != ANIMALL_TYPE.PASSIVE && heroDistance <= attrib.minAtkDistance;
+        this.GetComponent<Animator>().SetBool("isAttacking", isAttacking);
+        if (isFleeing)
+        {
+            this.GetComponent<Animator>().SetBool(attrib.closingAnimBoolPar, false);
+            this.GetComponent<Animator>().SetBool(attrib.runingBoolPar, true);
+            startFleeHero(attrib.currRunSpeed);
+        }
+        else if (attrib.monsterType != ANIMALL_TYPE.PASSIVE && !isAttacking)
+        {
+            this.GetComponent<Animator>().SetBool(attrib.runingBoolPar, heroDistance > attrib.minWalkDistance);
+            this.GetComponent<Animator>().SetBool(attrib.closingAnimBoolPar, heroDistance <= attrib.minWalkDistance);
+            startMoveToHero(heroDistance > attrib.minWalkDistance ? attrib.currRunSpeed : attrib.currWalkSpeed);
+        }
     }
 
     public void finishExtraAction()

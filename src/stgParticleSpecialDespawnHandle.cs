@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mad1000.FPSAI;
 using DG.Tweening;
 using DarkTonic.CoreGameKit;
 

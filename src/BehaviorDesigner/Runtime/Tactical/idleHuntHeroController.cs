@@ -1,6 +1,7 @@
 using UnityEngine;
 using DarkTonic.CoreGameKit;
 using MoreMountains.NiceVibrations;
+using static idleHeroGameManager;
 namespace BehaviorDesigner.Runtime.Tactical
 {
     /// <summary>

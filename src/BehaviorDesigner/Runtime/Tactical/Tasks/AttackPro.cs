@@ -1,4 +1,3 @@
-using BehaviorDesigner.Runtime.Tasks.Basic.UnityTransform;
 using UnityEngine;
 
 namespace BehaviorDesigner.Runtime.Tactical.Tasks

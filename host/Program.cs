@@ -1,0 +1,181 @@
+// The host's part of Unity's player: it loads a scene, runs frames of a fixed step and passes on the
+// player's input, typed one command a line; each command is answered by one status line.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using BehaviorDesigner.Runtime.Tactical;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        if (args.Length < 1 || (args[0] != "hunt" && args[0] != "rabbit"))
+        {
+            Console.Error.WriteLine("usage: Host hunt|rabbit [playerprefs.json]");
+            return 2;
+        }
+        PlayerPrefs.filePath = args.Length > 1 ? args[1] : "playerprefs.json";
+        var host = new Host(args[0]);
+        Console.WriteLine(host.Status());
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            if (line.Trim() != "") Console.WriteLine(host.Run(line));
+        }
+        Engine.Quit();
+        return 0;
+    }
+}
+
+public class Host
+{
+    public const float FrameTime = 0.02f;
+    public readonly idleHeroGameManager manager;
+    readonly bool hunt;
+
+    UIController ui => manager.uiController;
+
+    /// <summary>Loads the scene (hunt or rabbit) and runs its first frame.</summary>
+    public Host(string scene)
+    {
+        hunt = scene == "hunt";
+        manager = hunt ? Scenes.Hunt() : Scenes.Rabbit();
+        Engine.Step(FrameTime);
+    }
+
+    public void Wait(float seconds)
+    {
+        for (int i = 0; i < Math.Round(seconds / FrameTime); i++) Engine.Step(FrameTime);
+    }
+
+    /// <summary>Does one command, runs a frame (wait runs its seconds) and answers the status line.</summary>
+    public string Run(string line)
+    {
+        string[] w = line.Trim().Split(' ', 2);
+        string arg = w.Length > 1 ? w[1].Trim() : "";
+        try
+        {
+            string error = Do(w[0], arg);
+            if (error != null) return "error: " + error;
+        }
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException)
+        {
+            return "error: bad argument for " + w[0];
+        }
+        catch (TargetInvocationException e)
+        {
+            return "error: " + e.InnerException.Message;
+        }
+        if (w[0] != "wait") Engine.Step(FrameTime);
+        return Status();
+    }
+
+    static float[] Numbers(string arg) => arg.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+
+    string Do(string command, string arg)
+    {
+        switch (command)
+        {
+            case "wait":
+                Wait(Numbers(arg)[0]);
+                return null;
+            case "tap":
+                // A touch on the field: the joystick's pointer-down (shown in the rabbit hunt) calls showAimIcon.
+                Input.PressMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0));
+                if (ui.joystick.GetComponent<Image>().enabled) ui.showAimIcon();
+                return null;
+            case "joy":
+                float[] axis = Numbers(arg);
+                ui.joystick.GetComponent<ETCJoystick>().axis = new Vector2(axis[0], axis[1]);
+                return null;
+            case "aim":
+                float[] p = Numbers(arg);
+                ui.aimIcon.transform.position = new Vector3(p[0], p[1], 0);
+                return null;
+            case "hold":
+            case "release":
+                if (manager.currHero == null) return "no throw button in this scene";
+                if (command == "hold") ui.startRaisePower();
+                else { ui.stopRaisePower(); manager.currHero.shotSpear(); }
+                return null;
+            case "press":
+                return Press(arg);
+            case "type":
+                Transform field = ui.mainMunGrp.transform.Find("NameInputField");
+                if (!field.gameObject.activeInHierarchy) return "the name field is not on show (press changeName)";
+                field.GetComponent<InputField>().text = arg;
+                return null;
+            case "toggle":
+                GameObject option = arg == "music" ? ui.musicOptionBtn : arg == "sound" ? ui.soundOptionBtn : arg == "vibrate" ? ui.vibrateOptionBtn : null;
+                if (option == null) return "toggle music|sound|vibrate";
+                if (!option.activeInHierarchy) return "the settings menu is closed (press openSettingMenu)";
+                option.GetComponent<Toggle>().isOn = !option.GetComponent<Toggle>().isOn;
+                return null;
+            default:
+                return "unknown command " + command + " (wait S, tap, joy X Z, aim X Y, hold, release, press METHOD [ARG], type TEXT, toggle music|sound|vibrate)";
+        }
+    }
+
+    /// <summary>A button: the UIController method of that name, else the hero's.</summary>
+    string Press(string arg)
+    {
+        string[] p = arg.Split(' ', 2);
+        object target = ui;
+        MethodInfo method = typeof(UIController).GetMethod(p[0]);
+        if (method == null)
+        {
+            target = hunt ? manager.currHero : manager.currRabbitHero;
+            method = target?.GetType().GetMethod(p[0]);
+        }
+        if (method == null) return "no button calls " + p[0];
+        ParameterInfo[] parameters = method.GetParameters();
+        object[] values = parameters.Length == 0 ? null
+            : new[] { Convert.ChangeType(p.Length > 1 ? p[1] : "", parameters[0].ParameterType, CultureInfo.InvariantCulture) };
+        method.Invoke(target, values);
+        return null;
+    }
+
+    public string Status()
+    {
+        var d = manager.gameStutasData.gameData;
+        var s = new StringBuilder($"t={Time.time:F2} level={d.gameLevel} score={d.currGameScore} money={d.gameMoney} diamonds={d.gameDiamond} fury={manager.currentFuryValue:F0}");
+        s.Append(manager.bgmController.isPlaying ? " music=playing" : " music=paused");
+        if (hunt)
+        {
+            var hero = manager.currHero;
+            Vector3 pos = hero.transform.position;
+            Color tint = ui.aimIcon.GetComponent<Image>().color;
+            s.Append($" | hero=({pos.x:F2},{pos.z:F2}) life={hero.attrib.currLife:F0}/{hero.attrib.MaxLife:F0} spears={hero.attrib.currSpearNum}/{hero.attrib.MaxSpearNum}");
+            s.Append(tint.g == 0 ? " crosshair=red(head)" : tint.r == 0 ? " crosshair=green(body)" : " crosshair=white");
+            foreach (var m in manager.currMonsterList) s.Append($" {m.name}={m.attrib.currLife:F0}/{m.attrib.MaxLife:F0}");
+            foreach (var a in Scenes.huntAnimals) s.Append($" {a.name}={(!a.gameObject.activeSelf ? "gone" : a.IsAlive() ? "alive" : "dead")}");
+        }
+        else if (manager.currRabbitHero != null)
+        {
+            Vector3 pos = manager.currRabbitHero.transform.position;
+            s.Append($" | player=({pos.x:F2},{pos.z:F2}) clock={manager.currGameTime} catches:");
+            foreach (var h in manager.currHeroList.Select(g => g.GetComponent<idleRabbitHuntHeroController>()))
+                s.Append($" {ui.heroNames[h.heroID].GetComponent<Text>().text}={h.catchRabbitNum}");
+        }
+        s.Append(" | on show:");
+        foreach (var t in Texts(ui.transform)) s.Append(' ').Append(t);
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMeshPro>()) s.Append($" {t.name}={t.text}");
+        return s.ToString();
+    }
+
+    static System.Collections.Generic.IEnumerable<string> Texts(Transform t)
+    {
+        if (!t.gameObject.activeInHierarchy) yield break;
+        string text = t.GetComponent<Text>()?.text ?? t.GetComponent<TextMeshProUGUI>()?.text;
+        if (!string.IsNullOrEmpty(text)) yield return text == t.name ? text : $"{t.parent.name}/{t.name}={text}";
+        for (int i = 0; i < t.childCount; i++)
+            foreach (var c in Texts(t.GetChild(i))) yield return c;
+    }
+}
