@@ -42,11 +42,12 @@ public class Host
 
     UIController ui => manager.uiController;
 
-    /// <summary>Loads the scene (hunt or rabbit) and runs its first frame.</summary>
-    public Host(string scene)
+    /// <summary>Loads the scene (hunt or rabbit), lets the caller change inspector values, and runs its first frame.</summary>
+    public Host(string scene, Action<idleHeroGameManager> inspector = null)
     {
         hunt = scene == "hunt";
         manager = hunt ? Scenes.Hunt() : Scenes.Rabbit();
+        inspector?.Invoke(manager);
         Engine.Step(FrameTime);
     }
 

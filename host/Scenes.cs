@@ -315,7 +315,9 @@ public static class Scenes
             x.attrib = new idleHeroGameManager.heroAttrib { type = idleHeroGameManager.HERO_TYPE.SPEAR };
         });
 
+        // Side-on to the hero: the head to one side, the shield to the other.
         GameObject creature = Root("creature").At(-3.68f, 0, -12);
+        creature.transform.rotation = Quaternion.Euler(0, 90, 0);
         creature.Add<Animator>(x => x.states = new List<AnimatorState>
         {
             State("idle", null, 1f, true),
@@ -328,7 +330,7 @@ public static class Scenes
         creature.Add<PlaySound>();
         Box(creature, new Vector3(0, 1, 0), new Vector3(1.2f, 2, 2.4f), true);
         Parts(creature.transform, false);
-        Box(Obj(creature.transform, "shield").At(1.2f, 0.8f, 0).Tagged("animalShield"), Vector3.zero, new Vector3(0.2f, 1, 1.5f));
+        Box(Obj(creature.transform, "shield").At(0, 0.8f, -1.6f).Tagged("animalShield"), Vector3.zero, new Vector3(0.2f, 1, 1.5f));
         m.currMonsterList.Add(creature.Add<monsterController>(x =>
         {
             x.spawnTxtPos = Obj(creature.transform, "spawnTxtPos").At(0, 2, 0).transform;
@@ -350,6 +352,7 @@ public static class Scenes
         foreach (var (name, x, z) in new[] { ("deer1", 8f, -5f), ("deer2", 12f, -8f) })
         {
             GameObject animal = Root(name).At(x, 0, z);
+            animal.transform.rotation = Quaternion.Euler(0, 90, 0);
             animal.Add<Animator>(a => a.states = new List<AnimatorState>
             {
                 State("idle", null, 1f, true),

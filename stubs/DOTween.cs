@@ -30,7 +30,11 @@ namespace DG.Tweening
             {
                 started = true;
                 begin?.Invoke();
-                if (speedBased && distance != null) duration = duration > 0 ? distance() / duration : 0;
+                if (speedBased && distance != null)
+                {
+                    float d = distance();
+                    duration = d == 0 ? 0 : d / duration;
+                }
             }
             elapsed += dt;
             float total = loops < 0 ? float.MaxValue : duration * loops;
