@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.UI;
 using TMPro;
 using BehaviorDesigner.Runtime.Tactical;
@@ -152,16 +153,26 @@ public class Host
         {
             var hero = manager.currHero;
             Vector3 pos = hero.transform.position;
-            Color tint = ui.aimIcon.GetComponent<Image>().color;
+            Image meter = ui.powerIcon.GetComponent<Image>();
             s.Append($" | hero=({pos.x:F2},{pos.z:F2}) life={hero.attrib.currLife:F0}/{hero.attrib.MaxLife:F0} spears={hero.attrib.currSpearNum}/{hero.attrib.MaxSpearNum}");
-            s.Append(tint.g == 0 ? " crosshair=red(head)" : tint.r == 0 ? " crosshair=green(body)" : " crosshair=white");
-            foreach (var m in manager.currMonsterList) s.Append($" {m.name}={m.attrib.currLife:F0}/{m.attrib.MaxLife:F0}");
+            s.Append($" power={meter.fillAmount:F2} {Name(meter.color)} crosshair={Name(ui.aimIcon.GetComponent<Image>().color)}");
+            Transform spear = manager.spearList.LastOrDefault(t => t.gameObject.activeInHierarchy);
+            if (spear != null) s.Append($" spear=({spear.position.x:F1},{spear.position.y:F1},{spear.position.z:F1})");
+            foreach (var m in manager.currMonsterList)
+                s.Append($" | {m.name}={m.attrib.currLife:F0}/{m.attrib.MaxLife:F0} at ({m.transform.position.x:F2},{m.transform.position.z:F2})");
             foreach (var a in Scenes.huntAnimals) s.Append($" {a.name}={(!a.gameObject.activeSelf ? "gone" : a.IsAlive() ? "alive" : "dead")}");
+            s.Append(" hunters=" + string.Join(",", UnityEngine.Object.FindObjectsOfType<idleHuntHeroController>()
+                .Select(h => new[] { "attack", "victory" }.FirstOrDefault(h.heroAnimatior.GetCurrentAnimatorStateInfo(0).IsName) ?? "ready")));
         }
         else if (manager.currRabbitHero != null)
         {
-            Vector3 pos = manager.currRabbitHero.transform.position;
-            s.Append($" | player=({pos.x:F2},{pos.z:F2}) clock={manager.currGameTime} catches:");
+            var player = manager.currRabbitHero;
+            Vector3 pos = player.transform.position;
+            Transform radar = player.transform.Find("body/radar");
+            s.Append($" | player=({pos.x:F2},{pos.z:F2}) radar={(radar.gameObject.activeSelf ? radar.GetComponent<SpriteRenderer>().sprite.name : "none")}");
+            s.Append($" walk={manager.joystick.GetComponent<ETCJoystick>().tmSpeed:F1} run={player.GetComponent<NavMeshAgent>().speed:F1}");
+            s.Append(player.isFoundRabbitHole ? " kneeling" : player.isChasingRabbit ? " chasing" : "");
+            s.Append($" rabbits={manager.currRabbitList.Count} clock={manager.currGameTime} catches:");
             foreach (var h in manager.currHeroList.Select(g => g.GetComponent<idleRabbitHuntHeroController>()))
                 s.Append($" {ui.heroNames[h.heroID].GetComponent<Text>().text}={h.catchRabbitNum}");
         }
@@ -170,6 +181,8 @@ public class Host
         foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMeshPro>()) s.Append($" {t.name}={t.text}");
         return s.ToString();
     }
+
+    static string Name(Color c) => c.b > 0.5f ? "white" : c.g > 0.5f ? (c.r > 0.5f ? "yellow" : "green") : "red";
 
     static System.Collections.Generic.IEnumerable<string> Texts(Transform t)
     {

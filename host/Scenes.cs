@@ -336,7 +336,7 @@ public static class Scenes
             x.spawnTxtPos = Obj(creature.transform, "spawnTxtPos").At(0, 2, 0).transform;
             x.attrib = new idleHeroGameManager.monsterAttrib
             {
-                monsterType = ANIMALL_TYPE.ACTIVE, MaxLife = 100, atk = 10, MaxRunSpeed = 2, MaxWalkSpeed = 1,
+                monsterType = ANIMALL_TYPE.ACTIVE, MaxLife = 60, atk = 10, MaxRunSpeed = 1.2f, MaxWalkSpeed = 0.6f,
                 minAtkDistance = 2, minWalkDistance = 6, isCanTurn = true, runingBoolPar = "isRunning", closingAnimBoolPar = "isWalking",
             };
         }));

@@ -12,6 +12,7 @@ public class HuntTests : GameTest
 {
     monsterController creature => m.currMonsterList[0];
     Transform Part(string name) => creature.transform.Find(name);
+    float full => creature.attrib.MaxLife;
     Image Meter => ui.powerIcon.GetComponent<Image>();
 
     static void NoHunters(idleHeroGameManager mm)
@@ -93,8 +94,8 @@ public class HuntTests : GameTest
         LoadHunt();
         Do("release");
         Transform spear = Throw(Aim(Part("body").position));
-        Until(() => creature.attrib.currLife < 100, 3);
-        Assert.Equal(88f, creature.attrib.currLife, 3);
+        Until(() => creature.attrib.currLife < full, 3);
+        Assert.Equal(full - 12, creature.attrib.currLife, 3);
         Assert.Equal(1, data.gameMoney + data.gameDiamond);
         Assert.Same(Part("body"), spear.parent);
         Assert.True(spear.GetComponent<Bullets>().isPitched);
@@ -106,8 +107,8 @@ public class HuntTests : GameTest
         LoadHunt();
         Do("release");
         Throw(Aim(Part("head").position));
-        Until(() => creature.attrib.currLife < 100, 3);
-        Assert.Equal(64f, creature.attrib.currLife, 3);
+        Until(() => creature.attrib.currLife < full, 3);
+        Assert.Equal(full - 36, creature.attrib.currLife, 3);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<TextMeshPro>(), t => t.name == "critTxt(Clone)" && t.text == "36.00");
     }
 
@@ -122,7 +123,7 @@ public class HuntTests : GameTest
         Assert.Null(spear.parent);
         Do("wait 5.1");
         Assert.False(spear.gameObject.activeSelf);
-        Assert.Equal(100f, creature.attrib.currLife);
+        Assert.Equal(full, creature.attrib.currLife);
     }
 
     [Fact]
@@ -145,7 +146,7 @@ public class HuntTests : GameTest
         Transform spear = Throw(Aim(Part("shield").position));
         Until(() => spear.GetComponent<Bullets>().isHited, 3);
         Assert.False(spear.GetComponent<Rigidbody>().isKinematic);
-        Assert.Equal(100f, creature.attrib.currLife);
+        Assert.Equal(full, creature.attrib.currLife);
         // It falls to the ground, which lays it down for another five seconds.
         Do("wait 6");
         Assert.False(spear.gameObject.activeSelf);
@@ -226,7 +227,7 @@ public class HuntTests : GameTest
         Do("release");
         m.currentFuryValue = 90;
         Throw(Aim(Part("body").position));
-        Until(() => creature.attrib.currLife < 100, 3);
+        Until(() => creature.attrib.currLife < full, 3);
         Assert.Equal(100f, m.currentFuryValue);
         Assert.Equal(1f, ui.furyBtn.transform.Find("furyBar").GetComponent<Image>().fillAmount);
         Assert.True(Shows(ui.furyBtn, "hand"));
@@ -308,7 +309,7 @@ public class HuntTests : GameTest
         Do("release");
         m.currHero.attrib.currSpearNum = 1;
         Throw(Aim(Part("body").position));
-        Until(() => creature.attrib.currLife < 100, 3);
+        Until(() => creature.attrib.currLife < full, 3);
         Assert.True(Shows(ui.resultMenu, "looseGrp"));
     }
 
@@ -360,10 +361,10 @@ public class HuntTests : GameTest
     {
         LoadHunt();
         Do("release");
-        creature.attrib.currLife = 64;
+        creature.attrib.currLife = full / 4;
         m.isRevived = true;
         m.currHero.reduceHeroLife(1000);
-        Assert.Equal("+36", ui.resultMenu.transform.Find("looseGrp/moneyNum").GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("+75", ui.resultMenu.transform.Find("looseGrp/moneyNum").GetComponent<TextMeshProUGUI>().text);
         Assert.True(Shows(ui.resultMenu, "looseGrp/nextButton"));
         Assert.False(Shows(ui.resultMenu, "looseGrp/savemeButton") || Shows(ui.resultMenu, "looseGrp/noAdsBonusButton"));
     }
@@ -453,7 +454,7 @@ public class HuntTests : GameTest
         LoadHunt();
         Do("release");
         Throw(Aim(Part("body").position));
-        Until(() => creature.attrib.currLife < 100, 3);
+        Until(() => creature.attrib.currLife < full, 3);
         Transform text = UnityEngine.Object.FindObjectsOfType<TextMeshPro>().Single().transform;
         var blast = UnityEngine.Object.FindObjectsOfType<stgEffectCommonTimer>().Single();
         Assert.True(blast.GetComponent<ParticleSystem>().isPlaying);
@@ -464,7 +465,7 @@ public class HuntTests : GameTest
         Assert.False(text.gameObject.activeSelf || blast.gameObject.activeSelf);
         Assert.Equal(0.02f, text.localScale.x, 4);
         Throw(Aim(Part("body").position));
-        Until(() => creature.attrib.currLife < 88, 3);
+        Until(() => creature.attrib.currLife < full - 12, 3);
         Assert.True(text.gameObject.activeSelf);
     }
 }
