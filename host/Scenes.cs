@@ -180,6 +180,8 @@ public static class Scenes
         Tmp(r, "winEffect/winGrp/adsBonusButton/moneyNum");
         Tmp(r, "looseGrp/moneyNum");
         foreach (var b in new[] { "nextButton", "savemeButton", "noAdsBonusButton" }) Label(r, "looseGrp/" + b);
+        Obj(r, "looseGrp").Hidden();
+        Obj(r, "winEffect").Hidden();
 
         ui.inforTxtGrp = Obj(t, "inforTxtGrp");
         foreach (var p in new[] { "handTutorial", "ready", "findRabbit", "go", "goodjob", "joinTheHunt", "tapToChase", "tapToSteal", "teamBattleInfor", "teamTutorialTxt", "timeUp", "watchOutGhost", "youWin" })
