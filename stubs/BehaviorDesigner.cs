@@ -9,7 +9,7 @@ using UnityEngine.AI;
 
 namespace BehaviorDesigner.Runtime
 {
-    public enum TaskStatus { Inactive, Failure, Success, Running }
+    public enum TaskStatus { Success, Running }
 
     [AttributeUsage(AttributeTargets.Class)] public class TaskCategoryAttribute : Attribute { public TaskCategoryAttribute(string category) { } }
     [AttributeUsage(AttributeTargets.Class)] public class TaskDescriptionAttribute : Attribute { public TaskDescriptionAttribute(string description) { } }
@@ -22,10 +22,7 @@ namespace BehaviorDesigner.Runtime
         public T Value { get; set; }
     }
 
-    public class SharedTransform : SharedVariable<Transform>
-    {
-        public static implicit operator SharedTransform(Transform value) => new SharedTransform { Value = value };
-    }
+    public class SharedTransform : SharedVariable<Transform> { }
 
     public class SharedBool : SharedVariable<bool>
     {
@@ -102,13 +99,11 @@ namespace BehaviorDesigner.Runtime.Tactical
     {
         float AttackDistance();
         bool CanAttack();
-        float AttackAngle();
         void Attack(Vector3 targetPosition);
     }
 
     public interface IDamageable
     {
-        void Damage(float amount);
         bool IsAlive();
     }
 

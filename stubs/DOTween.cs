@@ -9,8 +9,8 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum Ease { Linear, OutQuad }
-    public enum AxisConstraint { None = 0, X = 2, Y = 4, Z = 8 }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum AxisConstraint { None = 0, X = 2, Y = 4 }
+    public enum RotateMode { Fast }
 
     public class Tween
     {
@@ -120,7 +120,7 @@ namespace DG.Tweening
                     end = Quaternion.Euler(
                         axisConstraint == AxisConstraint.None || axisConstraint == AxisConstraint.X ? l.x : s.x,
                         axisConstraint == AxisConstraint.None || axisConstraint == AxisConstraint.Y ? l.y : s.y,
-                        axisConstraint == AxisConstraint.None || axisConstraint == AxisConstraint.Z ? l.z : s.z);
+                        axisConstraint == AxisConstraint.None ? l.z : s.z);
                 },
                 apply = (_, e) => target.rotation = Quaternion.Slerp(start, end, e),
             });

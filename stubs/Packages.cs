@@ -11,7 +11,6 @@ namespace TMPro
     public class TextMeshPro : MonoBehaviour
     {
         public string text = "";
-        public Color color = Color.white;
     }
 
     public class TextMeshProUGUI : MonoBehaviour
@@ -38,7 +37,7 @@ namespace TextFx
 
 namespace MoreMountains.NiceVibrations
 {
-    public enum HapticTypes { Selection, Success, Warning, Failure, LightImpact, MediumImpact, HeavyImpact, RigidImpact, SoftImpact, None }
+    public enum HapticTypes { SoftImpact }
 
     public static class MMVibrationManager
     {

@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => o is not null && !o.destroyed;
 
-        /// <summary>Removes a component or an object at the end of the frame, as Unity does.</summary>
+        /// <summary>Removes a component at the end of the frame, as Unity does.</summary>
         public static void Destroy(Object o) { if (o) Engine.pendingDestroy.Add(o); }
 
         /// <summary>Copies the whole hierarchy; references inside it are re-pointed to the copies.</summary>
@@ -120,6 +120,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public Transform transform { get; }
 
+        /// <summary>typeof(RectTransform) among the types makes a UI object.</summary>
         public GameObject(string name = "New Game Object", params Type[] componentTypes)
         {
             this.name = name;
@@ -127,7 +128,6 @@ namespace UnityEngine
             transform._go = this;
             components.Add(transform);
             Engine.objects.Add(this);
-            foreach (var t in componentTypes.Where(t => t != typeof(RectTransform))) AddComponent(t);
         }
 
         public bool activeSelf => _activeSelf;
@@ -234,7 +234,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
@@ -426,7 +426,6 @@ namespace UnityEngine
             {
                 o.destroyed = true;
                 if (o is Component c) c.gameObject.components.Remove(c);
-                else if (o is GameObject g) { g.SetActive(false); g.transform.SetParent(null); objects.Remove(g); }
             }
             pendingDestroy.Clear();
             Input.EndFrame();

@@ -7,8 +7,8 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
     }
 
     public class Camera : Behaviour
@@ -36,20 +36,19 @@ namespace UnityEngine
         public float scaleFactor = 1f;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Ended }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public TouchPhase phase { get; set; }
-        public Vector2 position { get; set; }
+        public int fingerId { get; }
+        public TouchPhase phase { get; }
     }
 
     public static class Input
     {
         static bool mouseDown;
-        public static Vector3 mousePosition { get; set; }
-        public static Touch[] touches { get; set; } = new Touch[0];
+        public static Vector3 mousePosition { get; private set; }
+        public static Touch[] touches { get; } = new Touch[0];
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
 
@@ -65,7 +64,7 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; private set; }
-        public GameObject currentSelectedGameObject { get; set; }
+        public GameObject currentSelectedGameObject { get; }
         void OnEnable() => current = this;
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;

@@ -29,7 +29,6 @@ namespace UnityEngine
         public Material material => _material ??= new Material();
         public void GetPropertyBlock(MaterialPropertyBlock properties) => properties.colors = new Dictionary<string, Color>(block);
         public void SetPropertyBlock(MaterialPropertyBlock properties) => block = new Dictionary<string, Color>(properties.colors);
-        public bool TryGetBlockColor(string name, out Color color) => block.TryGetValue(name, out color);
     }
 
     public class SkinnedMeshRenderer : Renderer { }

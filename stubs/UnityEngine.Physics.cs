@@ -116,7 +116,7 @@ namespace UnityEngine
                 if (!miss && tmin > 0 && tmin < best)
                 {
                     best = tmin;
-                    hit = new RaycastHit { point = ray.origin + ray.direction * tmin, distance = tmin, collider = box };
+                    hit = new RaycastHit { point = ray.origin + ray.direction * tmin, collider = box };
                 }
             }
             return best < float.MaxValue;
