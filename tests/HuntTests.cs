@@ -405,6 +405,15 @@ public class HuntTests : GameTest
     }
 
     [Fact]
+    public void ClosingTheShopInAFightLeavesTheStatusGroupHidden()
+    {
+        LoadHunt();
+        ui.shopMenuGrp.SetActive(true);
+        Do("press clickShopCloseMenu");
+        Assert.False(ui.shopMenuGrp.activeSelf || ui.gamestateGrp.activeSelf);
+    }
+
+    [Fact]
     public void H13_HuntersCloseInAndSpearTheirTargetsTaggedParts()
     {
         Load("hunt");
