@@ -90,7 +90,7 @@ public class Host
                 return null;
             case "tap":
                 // A touch on the field: the joystick's pointer-down (shown in the rabbit hunt) calls showAimIcon.
-                Input.PressMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0));
+                Input.PressMouse();
                 if (ui.joystick.GetComponent<Image>().enabled) ui.showAimIcon();
                 return null;
             case "joy":

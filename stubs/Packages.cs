@@ -24,8 +24,7 @@ namespace TextFx
 {
     public class TextFxAnimationManager
     {
-        public int playCount;
-        public void PlayAnimation(int animationIndex = 0, float delay = 0) => playCount++;
+        public void PlayAnimation(int animationIndex = 0, float delay = 0) { }
     }
 
     public class TextFxUGUI : MonoBehaviour

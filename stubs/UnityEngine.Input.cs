@@ -47,13 +47,12 @@ namespace UnityEngine
     public static class Input
     {
         static bool mouseDown;
-        public static Vector3 mousePosition { get; private set; }
         public static Touch[] touches { get; } = new Touch[0];
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
 
         /// <summary>The host's press: GetMouseButtonDown(0) answers true until the frame ends.</summary>
-        public static void PressMouse(Vector3 position) { mousePosition = position; mouseDown = true; }
+        public static void PressMouse() => mouseDown = true;
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
         internal static void EndFrame() => mouseDown = false;
     }

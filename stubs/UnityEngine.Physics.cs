@@ -43,7 +43,6 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject { get; internal set; }
-        public Collider collider { get; internal set; }
     }
 
     public static class Physics
@@ -64,8 +63,8 @@ namespace UnityEngine
         {
             if (message == "OnCollisionEnter")
             {
-                a.gameObject.SendMessage(message, new Collision { gameObject = b.gameObject, collider = b });
-                b.gameObject.SendMessage(message, new Collision { gameObject = a.gameObject, collider = a });
+                a.gameObject.SendMessage(message, new Collision { gameObject = b.gameObject });
+                b.gameObject.SendMessage(message, new Collision { gameObject = a.gameObject });
             }
             else
             {

@@ -369,6 +369,7 @@ public class RabbitTests : GameTest
     {
         Play(solo: true, tap: false);
         ui.shopMenuGrp.SetActive(true);
+        ui.gamestateGrp.SetActive(false);
         Do("press clickShopCloseMenu");
         Assert.False(ui.shopMenuGrp.activeSelf);
         Assert.True(ui.gamestateGrp.activeSelf);
