@@ -205,6 +205,10 @@ public static class Scenes
         ui.vibrateOptionBtn = Obj(ui.settingMenuObj.transform, "vibrateOptionBtn");
         foreach (var o in new[] { ui.musicOptionBtn, ui.soundOptionBtn, ui.vibrateOptionBtn }) o.Add<Toggle>();
         Label(ui.soundOptionBtn.transform, "Background_on");
+        // The spear hunt shares the UI but not the rabbit hunt's board, progress, characters and round buttons.
+        if (!rabbit)
+            foreach (var p in new[] { "gamestateGrp/scoreGrp", "mainMunGrp/progressBarMain", "mainMunGrp/characterMenu", "mainMunGrp/playButton", "resultMenu/progressBar", "resultMenu/continueButton", "resultMenu/openButton", "resultMenu/gitFullEffect" })
+                Obj(t, p).Hidden();
         return ui;
     }
 

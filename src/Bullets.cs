@@ -98,7 +98,7 @@ public class Bullets : MonoBehaviour {
                             c.gameObject.GetComponentInParent<BehaviorDesigner.Runtime.Tactical.idleHuntMonsterController>().Damage((attrib.currAttack * temphurt));
                         }
                     }
-                    else if (c.gameObject.GetComponentInParent<monsterController>() != null)
+                    else if (c.gameObject.GetComponentInParent<monsterController>() != null && c.gameObject.GetComponentInParent<monsterController>().attrib.currLife > 0.0f)
                     {
                         c.gameObject.GetComponentInParent<monsterController>().reduceMonsterLife(attrib.currAttack * temphurt);
                         c.gameObject.GetComponentInParent<monsterController>().spawnTxtEffect(attrib.currAttack * temphurt, temphurt);

@@ -92,6 +92,8 @@ public class heroController : MonoBehaviour
 		heroAnimatior.SetBool("revive", true);
 		transform.Find("reviveEffect").gameObject.SetActive(true);
 		resetHeroStatus();
+		idleHeroGameManager.Instance.isRevived = true;
+		idleHeroGameManager.Instance.uiController.resultMenu.SetActive(false);
 	}
 	// Update is called once per frame
 	void Update()

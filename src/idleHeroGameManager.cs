@@ -215,6 +215,8 @@ public class idleHeroGameManager : MonoBehaviour
 
     void Start()
     {
+        // The saved totals show from the start.
+        gameAddMoney(0, false);
         // A first run of the rabbit hunt opens on the tutorial with the player alone; otherwise on the menu.
         if (rabbitPrefab != null && !gameStutasData.gameData.isTutorialFinished)
         {

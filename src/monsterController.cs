@@ -144,10 +144,27 @@ public class monsterController : MonoBehaviour
         {
             return;
         }
+        // A fleeing creature stops at an end trigger and waits; then it chases the hero again, a passive one too.
+        if (isFleeing && isReachEnd)
+        {
+            transform.DOKill();
+            isFleeing = false;
+            isReachEnd = false;
+            attrib.isTurning = false;
+            isFleedWait = true;
+            isReChashed = true;
+            this.GetComponent<Animator>().SetBool(attrib.runingBoolPar, false);
+            Invoke("resetFleedWait", 3.0f);
+        }
+        if (isFleedWait)
+        {
+            return;
+        }
         // A hit creature flees. One that is not passive closes in, running from beyond minWalkDistance
         // and walking within it, and attacks within minAtkDistance; its attack clip calls attackHero.
         float heroDistance = Vector3.Distance(transform.position, preHeroPos);
-        bool isAttacking = !isFleeing && attrib.monsterType != ANIMALL_TYPE.PASSIVE && heroDistance <= attrib.minAtkDistance;
+        bool isChasing = attrib.monsterType != ANIMALL_TYPE.PASSIVE || isReChashed;
+        bool isAttacking = !isFleeing && isChasing && heroDistance <= attrib.minAtkDistance;
         this.GetComponent<Animator>().SetBool("isAttacking", isAttacking);
         if (isFleeing)
         {
@@ -155,7 +172,7 @@ public class monsterController : MonoBehaviour
             this.GetComponent<Animator>().SetBool(attrib.runingBoolPar, true);
             startFleeHero(attrib.currRunSpeed);
         }
-        else if (attrib.monsterType != ANIMALL_TYPE.PASSIVE && !isAttacking)
+        else if (isChasing && !isAttacking)
         {
             this.GetComponent<Animator>().SetBool(attrib.runingBoolPar, heroDistance > attrib.minWalkDistance);
             this.GetComponent<Animator>().SetBool(attrib.closingAnimBoolPar, heroDistance <= attrib.minWalkDistance);

@@ -40,8 +40,10 @@ public class HuntTests : GameTest
     [Fact]
     public void H1_TheFirstReleaseStartsTheRound()
     {
+        Saved(d => d.gameMoney = 250);
         LoadHunt();
         Do("release");
+        Assert.Equal("250", ui.gamestateGrp.transform.Find("coinTxtGrp/moneyNum").GetComponent<TextMeshProUGUI>().text);
         Assert.True(m.isGameStarted);
         Assert.False(ui.mainMunGrp.activeSelf);
         Assert.True(ui.gamestateGrp.activeSelf);
@@ -263,16 +265,17 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void AHitCreatureFlees()
+    public void AHitCreatureFleesToTheEndTriggerWaitsAndComesBack()
     {
-        LoadHunt();
+        Load("hunt", NoHunters);
         Do("release");
-        creature.reduceMonsterLife(10);
-        creature.attrib.currRunSpeed = 2;
-        float z = creature.transform.position.z;
+        Throw(Aim(Part("body").position));
+        Until(() => creature.attrib.currLife < full, 3);
         Do("wait 2");
-        Assert.True(creature.transform.position.z < z - 1);
         Assert.True(creature.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("run"));
+        Until(() => creature.isFleedWait, 40);
+        Assert.InRange(creature.transform.position.z, -26.7f, -23.3f);
+        Until(() => Vector3.Distance(creature.transform.position, m.currHero.transform.position) <= creature.attrib.minAtkDistance, 40);
     }
 
     [Fact]
@@ -289,6 +292,12 @@ public class HuntTests : GameTest
         Assert.True(creature.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("dead"));
         Assert.True(Shows(ui.resultMenu, "winEffect"));
         Assert.False(m.isGameStarted);
+        // A spear into the carcass does nothing more to it.
+        float fury = m.currentFuryValue;
+        Do("release");
+        Transform spear = Throw(Aim(Part("body").position));
+        Until(() => spear.GetComponent<Bullets>().isPitched, 3);
+        Assert.Equal(fury, m.currentFuryValue);
     }
 
     [Fact]
@@ -330,9 +339,9 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H10_ReviveRestoresTheHero()
+    public void H10_ReviveRestoresTheHeroAndTheFightGoesOnToALastLoss()
     {
-        LoadHunt();
+        Load("hunt", NoHunters);
         Do("release");
         m.currHero.attrib.currSpearNum = 3;
         m.currHero.reduceHeroLife(1000);
@@ -342,6 +351,12 @@ public class HuntTests : GameTest
         Assert.Equal(10, m.currHero.attrib.currSpearNum);
         Assert.True(Shows(m.currHero.gameObject, "reviveEffect"));
         Assert.True(m.currHero.heroAnimatior.GetCurrentAnimatorStateInfo(0).IsName("revive"));
+        Assert.False(ui.resultMenu.activeSelf);
+        Do("release");
+        Assert.True(m.isGameStarted);
+        Until(() => m.currHero.attrib.currLife == 0, 40);
+        Assert.True(Shows(ui.resultMenu, "looseGrp/nextButton"));
+        Assert.False(Shows(ui.resultMenu, "looseGrp/savemeButton") || Shows(ui.resultMenu, "looseGrp/noAdsBonusButton"));
     }
 
     [Fact]
@@ -354,19 +369,17 @@ public class HuntTests : GameTest
         Assert.Equal("+100", ui.resultMenu.transform.Find(win + "moneyNum").GetComponent<TextMeshProUGUI>().text);
         Assert.Equal("+300", ui.resultMenu.transform.Find(win + "adsBonusButton/moneyNum").GetComponent<TextMeshProUGUI>().text);
         Assert.Equal(100, m.levelCurrReward);
+        Assert.False(Shows(ui.resultMenu, "progressBar") || Shows(ui.resultMenu, "continueButton"));
     }
 
     [Fact]
-    public void ALossRewardsTheShareOfLifeRemovedAndARevivedHeroGetsOnlyNext()
+    public void ALossRewardsTheShareOfLifeRemoved()
     {
         LoadHunt();
         Do("release");
         creature.attrib.currLife = full / 4;
-        m.isRevived = true;
         m.currHero.reduceHeroLife(1000);
         Assert.Equal("+75", ui.resultMenu.transform.Find("looseGrp/moneyNum").GetComponent<TextMeshProUGUI>().text);
-        Assert.True(Shows(ui.resultMenu, "looseGrp/nextButton"));
-        Assert.False(Shows(ui.resultMenu, "looseGrp/savemeButton") || Shows(ui.resultMenu, "looseGrp/noAdsBonusButton"));
     }
 
     [Fact]
