@@ -90,6 +90,7 @@ public class Host
                 return null;
             case "tap":
                 // A touch on the field: the joystick's pointer-down (shown in the rabbit hunt) calls showAimIcon.
+                if (ui.mainMunGrp.activeSelf || ui.resultMenu.activeSelf) return "the menu covers the field";
                 Input.PressMouse();
                 if (ui.joystick.GetComponent<Image>().enabled) ui.showAimIcon();
                 return null;
@@ -107,6 +108,13 @@ public class Host
                 if (command == "hold") ui.startRaisePower();
                 else { ui.stopRaisePower(); manager.currHero.shotSpear(); }
                 return null;
+            case "swipe":
+                // A drag across the character picker moves its content by DX.
+                Transform picker = ui.mainMunGrp.transform.Find("characterMenu");
+                if (!picker.gameObject.activeInHierarchy) return "the character picker is not on show";
+                RectTransform content = picker.GetComponent<ScrollRectCenter>().content;
+                content.anchoredPosition = new Vector2(content.anchoredPosition.x + Numbers(arg)[0], content.anchoredPosition.y);
+                return null;
             case "press":
                 return Press(arg);
             case "type":
@@ -121,7 +129,7 @@ public class Host
                 option.GetComponent<Toggle>().isOn = !option.GetComponent<Toggle>().isOn;
                 return null;
             default:
-                return "unknown command " + command + " (wait S, tap, joy X Z, aim X Y, hold, release, press METHOD [ARG], type TEXT, toggle music|sound|vibrate)";
+                return "unknown command " + command + " (wait S, tap, joy X Z, aim X Y, hold, release, swipe DX, press METHOD [ARG], type TEXT, toggle music|sound|vibrate)";
         }
     }
 

@@ -411,7 +411,7 @@ public static class Scenes
             State("idle", null, 1f, true),
             State("forwardRun", "forwardRun", 0.8f, true),
             State("walk", "walk", 1f, true),
-            State("knee_find", "knee_find", 1.5f, false, (1.5f, "kneeFindStop")),
+            new AnimatorState { name = "knee_find", boolName = "knee_find", length = 1.5f, hasExitTime = true, events = { new AnimationEvent { time = 1.5f, functionName = "kneeFindStop" } } },
             State("victory", "victory", 1f, false),
             State("attack", "attackThrow", 0.6f, false),
         });
@@ -434,8 +434,8 @@ public static class Scenes
     public static idleHeroGameManager Rabbit()
     {
         Begin();
-        NavMesh.areaMin = new Vector3(-15, 0, -15);
-        NavMesh.areaMax = new Vector3(15, 0, 15);
+        NavMesh.areaMin = new Vector3(-25, 0, -25);
+        NavMesh.areaMax = new Vector3(25, 0, 25);
         UIController ui = BuildUI(true);
         idleHeroGameManager m = Manager(ui);
         MainCamera(null, new Vector3(0, 22, -14), new Vector3(60, 0, 0));

@@ -137,7 +137,7 @@ public class idleHeroGameManager : MonoBehaviour
     public float baseHeroSpeed = 4.0f;
     public float maxChaseRabbitHeroSpeed = 9.0f;
     public float robotHeroMaxMChaseRabbitSpeed = 7.0f;
-    public float baseHeroAutoChaseRabbitSpeed = 4.0f;
+    public float baseHeroAutoChaseRabbitSpeed = 2.0f;
     public float baseHeroAccelation = 20.0f;
     public float baseAIAccelation = 8.0f;
     public float baseFindDis1 = 10.0f;
@@ -148,7 +148,7 @@ public class idleHeroGameManager : MonoBehaviour
     public float baseFindDisSpeed3 = 2.5f;
     public float baseRabbitFleeSpeed = 3.0f;
     public float baseRabbitInvincibleTime = 2.0f;
-    public float baseRabbitFleeOutDis = 12.0f;
+    public float baseRabbitFleeOutDis = 8.0f;
     public float otherHeroChaseRabbitDis = 3.0f;
     public float watchOutGhostMaxDis = 6.0f;
     public float robotCorrectRate = 0.3f;
@@ -209,6 +209,7 @@ public class idleHeroGameManager : MonoBehaviour
             gameStutasData.initGameSaveData();
         }
         isPhoneVibrate = gameStutasData.gameData.isVibrateOn;
+        AudioListener.pause = !gameStutasData.gameData.isSoundOn;
         // The chase tutorial is part of the first run, so a finished tutorial means both stages are done.
         isAIChaseTutorialFinished = gameStutasData.gameData.isTutorialFinished;
     }
@@ -305,11 +306,20 @@ public class idleHeroGameManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Each rival starts at a random point of the field clear of the hole triggers in play.
+    /// </summary>
     private void creatRivalHeros()
     {
         for (int i = 1; i < uiController.heroNames.Length; i++)
         {
-            creatHero(UnityEngine.Random.Range(0, heroPrefab.Length), i, currRabbitHero.RandomNavCircle(Vector3.zero, rabbitFieldRadius, NavMesh.AllAreas));
+            Vector3 pos;
+            do
+            {
+                pos = currRabbitHero.RandomNavCircle(Vector3.zero, rabbitFieldRadius, NavMesh.AllAreas);
+            }
+            while (currRabbitHoleList.Exists(hole => Vector3.Distance(hole.position, pos) < 2.0f));
+            creatHero(UnityEngine.Random.Range(0, heroPrefab.Length), i, pos);
         }
     }
 

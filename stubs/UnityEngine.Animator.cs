@@ -20,6 +20,8 @@ namespace UnityEngine
         public string boolName;
         public float length = 1f;
         public bool loop;
+        /// <summary>A one-shot clip that plays out, its events firing, before a transition leaves it.</summary>
+        public bool hasExitTime;
         public List<AnimationEvent> events = new List<AnimationEvent>();
     }
 
@@ -32,8 +34,8 @@ namespace UnityEngine
 
     /// <summary>
     /// A bool turned on enters its state; when the bool of the current state goes off, the first state
-    /// whose bool is on is entered, else the first state (the default). Looping states repeat their
-    /// events; others hold their last frame.
+    /// whose bool is on is entered, else the first state (the default); a state with exit time is left only
+    /// once its clip has played. Looping states repeat their events; others hold their last frame.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -49,7 +51,7 @@ namespace UnityEngine
         {
             bool was = GetBool(name);
             bools[name] = value;
-            if (value && !was) { var s = states.FirstOrDefault(x => x.boolName == name); if (s != null) Enter(s); }
+            if (value && !was && !Holding) { var s = states.FirstOrDefault(x => x.boolName == name); if (s != null) Enter(s); }
         }
 
         public void Play(string stateName) { var s = states.FirstOrDefault(x => x.name == stateName); if (s != null) Enter(s); }
@@ -58,10 +60,12 @@ namespace UnityEngine
 
         void Enter(AnimatorState s) { current = s; stateTime = 0; }
 
+        bool Holding => current != null && current.hasExitTime && stateTime < current.length;
+
         void Update()
         {
             if (states.Count == 0) return;
-            if (current == null || (current.boolName != null && !GetBool(current.boolName)))
+            if (current == null || (!Holding && current.boolName != null && !GetBool(current.boolName)))
                 Enter(states.FirstOrDefault(s => s.boolName != null && GetBool(s.boolName)) ?? states[0]);
             var state = current;
             float from = stateTime, to = stateTime + Time.deltaTime * speed;

@@ -91,6 +91,7 @@ public class RabbitTests : GameTest
     {
         Saved(d => { d.isTutorialFinished = true; d.playerName = ""; });
         Load("rabbit");
+        Assert.StartsWith("error", host.Run("tap"));
         Assert.True(Shows(ui.mainMunGrp, "NameInputField"));
         Assert.NotEqual("", Text(ui.mainMunGrp, "NameInputField/Text"));
         Do("type", "press clickPlayGameBtn");
@@ -99,16 +100,16 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void UnlockedCharactersShowAndTheChosenOneIsPlayed()
+    public void UnlockedCharactersShowTheChosenOneFirstAndTheCentredOneIsPlayed()
     {
-        Saved(d => { d.isTutorialFinished = true; d.unlockedSkinIDList.Add(2); d.choosenSkinIndex = 2; });
+        Saved(d => { d.isTutorialFinished = true; d.unlockedSkinIDList.AddRange(new[] { 0, 2 }); d.choosenSkinIndex = 2; });
         Load("rabbit");
         Transform content = ui.mainMunGrp.transform.Find("characterMenu/Viewport/Content");
         Assert.True(content.Find("characterButton2").gameObject.activeSelf);
         Assert.Equal(0, content.Find("characterButton2").GetSiblingIndex());
         Assert.True(Shows(ui.mainMunGrp, "rightArrow"));
-        Do("press clickPlayGameBtn");
-        Assert.Equal(2, player.currSkinID);
+        Do("swipe -280", "press clickPlayGameBtn");
+        Assert.Equal(0, player.currSkinID);
     }
 
     [Fact]
@@ -147,9 +148,18 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void ARivalNearAHoleSlowsAndHeadsForIt()
+    public void RivalsStartClearOfTheHoles()
     {
-        Play(solo: false, inspector: mm => mm.robotCorrectRate = 1);
+        Play(solo: false, tap: false, inspector: mm => { mm.rabbitFieldRadius = 3; mm.rabbitHoleList[0].position = new Vector3(2, 0, 0); });
+        Do("wait 1");
+        Assert.All(heroes.Skip(1), h => Assert.False(h.isFoundRabbitHole));
+        Assert.Equal(4, m.currRabbitHoleList.Count);
+    }
+
+    [Fact]
+    public void ARivalNearAHoleHeadsForItKneelsAndCatchesItsRabbit()
+    {
+        Play(solo: false, inspector: mm => { mm.robotCorrectRate = 1; mm.uiController.heroNames = mm.uiController.heroNames.Take(2).ToArray(); });
         var rival = heroes.Skip(1).First(h => !h.isFoundRabbitHole && !h.isChasingRabbit);
         Vector3 free = m.currRabbitHoleList[0].position;
         rival.transform.position = free + new Vector3(2.5f, 0, 0);
@@ -157,6 +167,9 @@ public class RabbitTests : GameTest
         Assert.Equal(m.baseFindDisSpeed3, rival.GetComponent<NavMeshAgent>().speed);
         Assert.True(rival.isFinding);
         Assert.Equal(free, rival.GetComponent<NavMeshAgent>().destination);
+        Until(() => rival.isFoundRabbitHole, 3);
+        Until(() => rival.isChasingRabbit, 3);
+        Until(() => rival.catchRabbitNum == 1, 20);
     }
 
     [Fact]
@@ -198,8 +211,8 @@ public class RabbitTests : GameTest
         WalkTo(hole);
         Until(() => player.isChasingRabbit, 2);
         Do("tap");
-        Assert.Equal(5f, player.GetComponent<NavMeshAgent>().speed);
-        Do("tap", "tap", "tap", "tap");
+        Assert.Equal(3f, player.GetComponent<NavMeshAgent>().speed);
+        Do("tap", "tap", "tap", "tap", "tap", "tap");
         Assert.Equal(9f, player.GetComponent<NavMeshAgent>().speed);
         Do("tap");
         Assert.Equal(9f, player.GetComponent<NavMeshAgent>().speed);
@@ -211,7 +224,9 @@ public class RabbitTests : GameTest
     {
         Play(solo: true);
         WalkTo(hole);
-        Until(() => player.catchRabbitNum == 1, 20);
+        Until(() => player.isChasingRabbit, 2);
+        Do("tap", "tap", "tap", "tap", "tap");
+        Until(() => player.catchRabbitNum == 1, 5);
         Assert.Equal(1, data.currGameScore);
         Assert.Equal("1", Text(ui.gamestateGrp, "scoreGrp/scoreTxtGrp0/scoreNum"));
         Assert.True(Shows(ui.inforTxtGrp, "goodjob"));
@@ -224,9 +239,10 @@ public class RabbitTests : GameTest
     [Fact]
     public void ARabbitThatGetsTooFarIsLost()
     {
-        Play(solo: true, inspector: mm => { mm.baseRabbitFleeOutDis = 2; mm.otherHeroChaseRabbitDis = 1; });
+        Play(solo: true);
         WalkTo(hole);
-        Until(() => player.currChaseRabbit == null, 3);
+        Until(() => player.currChaseRabbit == null, 5);
+        Assert.Equal(0, player.catchRabbitNum);
         Assert.False(player.isChasingRabbit);
         Assert.Single(m.currRabbitList);
         Assert.Contains(m.rabbitHoleList[0], m.currRabbitHoleList);
@@ -383,13 +399,16 @@ public class RabbitTests : GameTest
     public void R12_ProgressIsKeptBetweenRuns()
     {
         Load("rabbit");
+        Assert.False(AudioListener.pause);
         data.gameLevel = 2;
         data.gameMoney = 42;
         data.playerName = "Robin";
         data.isTutorialFinished = true;
+        data.isSoundOn = false;
         Engine.Quit();
         Load("rabbit");
         Assert.Equal((2, 42, "Robin"), (data.gameLevel, data.gameMoney, data.playerName));
+        Assert.True(AudioListener.pause);
         Assert.True(m.isAIChaseTutorialFinished);
         Assert.True(ui.mainMunGrp.activeSelf);
         Assert.Empty(m.currHeroList);
