@@ -177,7 +177,7 @@ public class Host
             var player = manager.currRabbitHero;
             Vector3 pos = player.transform.position;
             Transform radar = player.transform.Find("body/radar");
-            s.Append($" | player=({pos.x:F2},{pos.z:F2}) radar={(radar.gameObject.activeSelf ? radar.GetComponent<SpriteRenderer>().sprite.name : "none")}");
+            s.Append($" | player=({pos.x:F2},{pos.z:F2}) skin={player.currSkinID} radar={(radar.gameObject.activeSelf ? radar.GetComponent<SpriteRenderer>().sprite.name : "none")}");
             s.Append($" walk={manager.joystick.GetComponent<ETCJoystick>().tmSpeed:F1} run={player.GetComponent<NavMeshAgent>().speed:F1}");
             s.Append(player.isFoundRabbitHole ? " kneeling" : player.isChasingRabbit ? " chasing" : "");
             s.Append($" rabbits={manager.currRabbitList.Count} clock={manager.currGameTime} catches:");
