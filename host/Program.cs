@@ -17,9 +17,9 @@ public static class Program
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        if (args.Length < 1 || (args[0] != "hunt" && args[0] != "rabbit"))
+        if (args.Length < 1 || (args[0] != "hunt" && args[0] != "hunt-passive" && args[0] != "rabbit"))
         {
-            Console.Error.WriteLine("usage: Host hunt|rabbit [playerprefs.json]");
+            Console.Error.WriteLine("usage: Host hunt|hunt-passive|rabbit [playerprefs.json]");
             return 2;
         }
         PlayerPrefs.filePath = args.Length > 1 ? args[1] : "playerprefs.json";
@@ -43,11 +43,11 @@ public class Host
 
     UIController ui => manager.uiController;
 
-    /// <summary>Loads the scene (hunt or rabbit), lets the caller change inspector values, and runs its first frame.</summary>
+    /// <summary>Loads the scene (hunt, hunt-passive or rabbit), lets the caller change inspector values, and runs its first frame.</summary>
     public Host(string scene, Action<idleHeroGameManager> inspector = null)
     {
-        hunt = scene == "hunt";
-        manager = hunt ? Scenes.Hunt() : Scenes.Rabbit();
+        hunt = scene.StartsWith("hunt");
+        manager = hunt ? Scenes.Hunt(scene == "hunt-passive") : Scenes.Rabbit();
         inspector?.Invoke(manager);
         Engine.Step(FrameTime);
     }

@@ -283,7 +283,7 @@ public static class Scenes
         if (rigid) foreach (var p in new[] { body, head }) p.Add<Rigidbody>(x => x.isKinematic = true);
     }
 
-    public static idleHeroGameManager Hunt()
+    public static idleHeroGameManager Hunt(bool passive = false)
     {
         Begin();
         UIController ui = BuildUI(false);
@@ -342,7 +342,7 @@ public static class Scenes
             x.spawnTxtPos = Obj(creature.transform, "spawnTxtPos").At(0, 2, 0).transform;
             x.attrib = new idleHeroGameManager.monsterAttrib
             {
-                monsterType = ANIMALL_TYPE.ACTIVE, MaxLife = 60, atk = 10, MaxRunSpeed = 1.2f, MaxWalkSpeed = 0.6f,
+                monsterType = passive ? ANIMALL_TYPE.PASSIVE : ANIMALL_TYPE.ACTIVE, MaxLife = 60, atk = 10, MaxRunSpeed = 1.2f, MaxWalkSpeed = 0.6f,
                 minAtkDistance = 2, minWalkDistance = 6, isCanTurn = true, runingBoolPar = "isRunning", closingAnimBoolPar = "isWalking",
             };
         }));

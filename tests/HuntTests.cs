@@ -52,12 +52,17 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void APassiveCreatureSetsTheHeroForwardWithForwardRunButtons()
+    public void APassiveCreatureSetsTheHeroForwardStandsUntilHitAndClosesInAfterItsFlee()
     {
-        LoadHunt(mm => mm.currMonsterList[0].attrib.monsterType = ANIMALL_TYPE.PASSIVE);
+        Load("hunt-passive", NoHunters);
         Assert.Equal(33.8f, m.currHero.transform.position.z, 2);
         Do("release");
         Assert.True(Shows(ui.fightStateGrp, "runForwardButton") && !Shows(ui.fightStateGrp, "runBackButton"));
+        Do("press forwardStart", "wait 3", "press forwardStop", "wait 5");
+        Assert.Equal(new Vector3(-3.68f, 0, -12), creature.transform.position);
+        Throw(Aim(Part("body").position));
+        Until(() => creature.attrib.currLife < full, 3);
+        Until(() => Vector3.Distance(creature.transform.position, m.currHero.transform.position) <= creature.attrib.minAtkDistance, 60);
     }
 
     [Fact]
