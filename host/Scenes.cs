@@ -321,7 +321,7 @@ public static class Scenes
             x.attrib = new idleHeroGameManager.heroAttrib { type = idleHeroGameManager.HERO_TYPE.SPEAR };
         });
 
-        // Side-on to the hero: the head to one side, the shield to the other.
+        // Side-on to the hero until it turns to close in: the head to one side, the shield to the other.
         GameObject creature = Root("creature").At(-3.68f, 0, -12);
         creature.transform.rotation = Quaternion.Euler(0, 90, 0);
         creature.Add<Animator>(x => x.states = new List<AnimatorState>

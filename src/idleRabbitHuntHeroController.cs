@@ -282,14 +282,16 @@ public class idleRabbitHuntHeroController : MonoBehaviour
                     }
                 }
                 rabbitDistList.Sort();
-                Transform rabbitHole;
-                // The list holds distances ascending, so index 0 is the nearest hole; if
-                // currRabbitHoleList is empty this index throws, so the search relies on at least
-                // one hole existing while the game runs.
-                rabbitDistDic.TryGetValue(rabbitDistList[0], out rabbitHole);
+                Transform rabbitHole = null;
+                // The list holds distances ascending, so index 0 is the nearest hole; with every
+                // hole found the list is empty and the hero is out of every band.
+                if (rabbitDistList.Count > 0)
+                {
+                    rabbitDistDic.TryGetValue(rabbitDistList[0], out rabbitHole);
+                }
                 // The nearest hole is picked by 3D distance, but the radar bands are tested on the
                 // horizontal XZ distance, so height differences do not widen or narrow a band.
-                dis = Vector2.Distance(new Vector2(rabbitHole.position.x, rabbitHole.position.z), new Vector2(transform.position.x, transform.position.z));
+                dis = rabbitHole == null ? float.MaxValue : Vector2.Distance(new Vector2(rabbitHole.position.x, rabbitHole.position.z), new Vector2(transform.position.x, transform.position.z));
                 serchCounter++;
                 // Bands are tested from the innermost radius outward, which assumes baseFindDis3
                 // <= baseFindDis2 <= baseFindDis1; with other values an outer band would shadow an
@@ -440,7 +442,7 @@ public class idleRabbitHuntHeroController : MonoBehaviour
             // on the hero's ground level.
             Transform spawnRabbitHole = PoolBoss.Spawn(idleHeroGameManager.Instance.rabbitHolePrefab.transform, new Vector3(c.transform.position.x, transform.position.y, c.transform.position.z), c.transform.rotation, null);
             int holeRandomRotation = UnityEngine.Random.Range(0, 360);
-            spawnRabbitHole.eulerAngles = new Vector3(c.transform.rotation.x, holeRandomRotation, c.transform.rotation.z);
+            spawnRabbitHole.eulerAngles = new Vector3(c.transform.eulerAngles.x, holeRandomRotation, c.transform.eulerAngles.z);
             kneeFindStart();
             transform.LookAt(c.transform);
             // Disabling the trigger collider and removing the hole from the list stops this hole

@@ -108,7 +108,7 @@ public class monsterController : MonoBehaviour
         }
         else
         {
-            t = PoolBoss.Spawn(idleHeroGameManager.Instance.monsterDmgNormalTxtEffect, s, idleHeroGameManager.Instance.monsterDmgCriticalTxtEffect.rotation, null);
+            t = PoolBoss.Spawn(idleHeroGameManager.Instance.monsterDmgNormalTxtEffect, s, idleHeroGameManager.Instance.monsterDmgNormalTxtEffect.rotation, null);
         }
 
         t.position = s;
@@ -253,7 +253,7 @@ public class monsterController : MonoBehaviour
             float  randomSpanX = UnityEngine.Random.Range(-0.7f, 0.7f);
             Vector3 fendTargetPos = new Vector3(preHeroPos.x + randomSpanX, preHeroPos.y, transform.position.z + 3.0f * speed * randomSpeedSpan);
             transform.DOMove(fendTargetPos, speed).SetSpeedBased().OnComplete(finishExtraAction);
-            transform.DOLookAt(fendTargetPos, 0.3f, AxisConstraint.X);
+            transform.DOLookAt(fendTargetPos, 0.3f, AxisConstraint.Y);
 
             attrib.isTurning = true;
         }
@@ -261,7 +261,7 @@ public class monsterController : MonoBehaviour
         {
             // No OnComplete here, so finishExtraAction does not run after a direct approach.
             transform.DOMove(preHeroPos, speed).SetSpeedBased();
-            transform.DOLookAt(preHeroPos, 0.5f, AxisConstraint.X);
+            transform.DOLookAt(preHeroPos, 0.5f, AxisConstraint.Y);
         }
     }
 

@@ -24,10 +24,7 @@ namespace BehaviorDesigner.Runtime
 
     public class SharedTransform : SharedVariable<Transform> { }
 
-    public class SharedBool : SharedVariable<bool>
-    {
-        public static implicit operator SharedBool(bool value) => new SharedBool { Value = value };
-    }
+    public class SharedBool : SharedVariable<bool> { }
 
     public class SharedGameObject : SharedVariable<GameObject>
     {

@@ -9,7 +9,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
     public enum Ease { Linear, OutQuad }
-    public enum AxisConstraint { None = 0, X = 2, Y = 4 }
+    public enum AxisConstraint { None = 0, Y = 4 }
     public enum RotateMode { Fast }
 
     public class Tween
@@ -118,7 +118,7 @@ namespace DG.Tweening
                     start = target.rotation;
                     Vector3 s = start.eulerAngles, l = Quaternion.LookRotation(towards - target.position).eulerAngles;
                     end = Quaternion.Euler(
-                        axisConstraint == AxisConstraint.None || axisConstraint == AxisConstraint.X ? l.x : s.x,
+                        axisConstraint == AxisConstraint.None ? l.x : s.x,
                         axisConstraint == AxisConstraint.None || axisConstraint == AxisConstraint.Y ? l.y : s.y,
                         axisConstraint == AxisConstraint.None ? l.z : s.z);
                 },

@@ -20,11 +20,10 @@ public class HuntTests : GameTest
         foreach (var h in UnityEngine.Object.FindObjectsOfType<idleHuntHeroController>()) h.gameObject.SetActive(false);
     }
 
-    /// <summary>The spear hunt with the creature standing still and the hunters away.</summary>
+    /// <summary>The spear hunt with the creature standing still and side-on, as after a flee, and the hunters away.</summary>
     void LoadHunt(Action<idleHeroGameManager> more = null) => Load("hunt", mm =>
     {
-        mm.currMonsterList[0].attrib.MaxRunSpeed = 0;
-        mm.currMonsterList[0].attrib.MaxWalkSpeed = 0;
+        mm.currMonsterList[0].isFleedWait = true;
         NoHunters(mm);
         more?.Invoke(mm);
     });
@@ -280,7 +279,20 @@ public class HuntTests : GameTest
         Assert.True(creature.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("run"));
         Until(() => creature.isFleedWait, 40);
         Assert.InRange(creature.transform.position.z, -26.7f, -23.3f);
+        Until(() => !creature.isFleedWait, 4);
+        Do("wait 2");
+        Assert.True(Facing() > 0);
         Until(() => Vector3.Distance(creature.transform.position, m.currHero.transform.position) <= creature.attrib.minAtkDistance, 40);
+        Assert.True(Facing() > 0.9998f);
+        Assert.Equal(0f, creature.transform.eulerAngles.x, 3);
+
+        float Facing()
+        {
+            Vector3 to = m.currHero.transform.position - creature.transform.position, forward = creature.transform.forward;
+            to.y = 0;
+            to = to.normalized;
+            return forward.x * to.x + forward.z * to.z;
+        }
     }
 
     [Fact]
@@ -436,11 +448,14 @@ public class HuntTests : GameTest
     {
         Load("hunt");
         var hunter = UnityEngine.Object.FindObjectsOfType<idleHuntHeroController>()[0];
+        SharedBool pursuing = hunter.GetComponent<BehaviorTree>().FindTask<BehaviorDesigner.Runtime.Tactical.Tasks.AttackPro>().isPursuing;
+        Until(() => pursuing.Value, 1);
         Until(() => m.spearList.Any(s => s.GetComponent<Bullets>().isPitched), 5);
         Transform stuck = m.spearList.First(s => s.GetComponent<Bullets>().isPitched);
         Assert.Contains(stuck.parent.tag, new[] { "animalsBody", "animalsHead" });
         Assert.NotNull(stuck.parent.GetComponentInParent<idleHuntMonsterController>());
         Assert.True(Vector3.Distance(hunter.transform.position, Scenes.huntAnimals[0].transform.position) <= hunter.attackDistance);
+        Assert.False(pursuing.Value);
     }
 
     [Fact]

@@ -264,6 +264,24 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
+    public void WithEveryHoleFoundARivalStillStealsANearbyRabbit()
+    {
+        Play(solo: false, inspector: mm =>
+        {
+            mm.uiController.heroNames = mm.uiController.heroNames.Take(2).ToArray();
+            foreach (var h in mm.rabbitHoleList.Skip(1)) h.gameObject.SetActive(false);
+            mm.rabbitHoleList.RemoveRange(1, 3);
+        });
+        var rival = heroes[1];
+        WalkTo(hole);
+        Assert.Empty(m.currRabbitHoleList);
+        Transform rabbit = m.currRabbitList[0];
+        rival.transform.position = rabbit.position + new Vector3(2, 0, 0);
+        Do("wait 0.12");
+        Assert.Same(rabbit.gameObject, rival.currChaseRabbit);
+    }
+
+    [Fact]
     public void R7_TheScoreboardPutsTheLeaderFirstWithTheCrown()
     {
         Play(solo: false);

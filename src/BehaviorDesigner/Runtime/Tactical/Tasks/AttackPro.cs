@@ -38,11 +38,11 @@ namespace BehaviorDesigner.Runtime.Tactical.Tasks
             {
                 tacticalAgent.TryAttack();
                 // Pursuit is reported only while the agent is still moving into attack position.
-                isPursuing = false;
+                isPursuing.Value = false;
             }
             else
             {
-                isPursuing = true;
+                isPursuing.Value = true;
             }
             return TaskStatus.Running;
         }
