@@ -37,7 +37,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H1_TheFirstReleaseStartsTheRound()
+    public void TheFirstReleaseStartsTheRound()
     {
         Saved(d => d.gameMoney = 250);
         LoadHunt();
@@ -65,7 +65,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H2_ChargingFillsThePowerMeterAndStopsFull()
+    public void ChargingFillsThePowerMeterAndStopsFull()
     {
         LoadHunt();
         Do("release", "hold", "wait 0.1");
@@ -80,7 +80,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H3_AThrowSendsAPooledSpearOnAnArcAndTheHandSpearComesBack()
+    public void AThrowSendsAPooledSpearOnAnArcAndTheHandSpearComesBack()
     {
         LoadHunt();
         Do("release");
@@ -95,7 +95,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H4_ABodyHitDamagesOnceRewardsAndSticks()
+    public void ABodyHitDamagesOnceRewardsAndSticks()
     {
         LoadHunt();
         Do("release");
@@ -188,7 +188,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H5_TheCrosshairTintsByPartSetsTheAimPointAndStaysOnScreen()
+    public void TheCrosshairTintsByPartSetsTheAimPointAndStaysOnScreen()
     {
         LoadHunt();
         Image crosshair = ui.aimIcon.GetComponent<Image>();
@@ -202,7 +202,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H6_FuryThrowsFreeSpearsAtAnAimedAnimalUntilTheBarDrains()
+    public void FuryThrowsFreeSpearsAtAnAimedAnimalUntilTheBarDrains()
     {
         LoadHunt(mm => mm.currMonsterList[0].attrib.MaxLife = 1000);
         Do("release");
@@ -240,7 +240,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H7_TheCreatureClosesInAndAttacks()
+    public void TheCreatureClosesInAndAttacks()
     {
         Load("hunt", NoHunters);
         int vibrations = Handheld.vibrateCount;
@@ -296,7 +296,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H8_AHitShowsTheDamageTextAndTheKillingHitWins()
+    public void AHitShowsTheDamageTextAndTheKillingHitWins()
     {
         LoadHunt(mm => mm.currMonsterList[0].attrib.MaxLife = 20);
         Do("release");
@@ -340,7 +340,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H9_TheHeroRunsAndStopsAtTheEndTrigger()
+    public void TheHeroRunsAndStopsAtTheEndTrigger()
     {
         LoadHunt();
         Do("release", "press backwardStart", "wait 1");
@@ -356,7 +356,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H10_ReviveRestoresTheHeroAndTheFightGoesOnToALastLoss()
+    public void ReviveRestoresTheHeroAndTheFightGoesOnToALastLoss()
     {
         Load("hunt", NoHunters);
         Do("release");
@@ -377,7 +377,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H11_AWinShowsTheLevelRewardAndTheAdOffer()
+    public void AWinShowsTheLevelRewardAndTheAdOffer()
     {
         LoadHunt();
         Do("release");
@@ -411,7 +411,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H12_UpgradesCostMoreEachLevelAndRaiseTheHero()
+    public void UpgradesCostMoreEachLevelAndRaiseTheHero()
     {
         Saved(d => d.gameMoney = 200);
         LoadHunt();
@@ -444,7 +444,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H13_HuntersCloseInAndSpearTheirTargetsTaggedParts()
+    public void HuntersCloseInAndSpearTheirTargetsTaggedParts()
     {
         Load("hunt");
         var hunter = UnityEngine.Object.FindObjectsOfType<idleHuntHeroController>()[0];
@@ -459,7 +459,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H14_HitAnimalsStopAndTurnDeathSendsTheLeaderOnAndHuntersCelebrate()
+    public void HitAnimalsStopAndTurnDeathSendsTheLeaderOnAndHuntersCelebrate()
     {
         Load("hunt");
         var deer = Scenes.huntAnimals[0];
@@ -491,7 +491,7 @@ public class HuntTests : GameTest
     }
 
     [Fact]
-    public void H15_PooledEffectsFloatPlayAndReturnToThePool()
+    public void PooledEffectsFloatPlayAndReturnToThePool()
     {
         LoadHunt();
         Do("release");

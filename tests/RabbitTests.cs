@@ -48,7 +48,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R1_TheFirstRunTeachesTheHuntThenTheRivalsJoinThenTheMenuOpens()
+    public void TheFirstRunTeachesTheHuntThenTheRivalsJoinThenTheMenuOpens()
     {
         Load("rabbit", mm => mm.roundTime = 5);
         Assert.True(Shows(ui.inforTxtGrp, "findRabbit") && Shows(ui.inforTxtGrp, "handTutorial"));
@@ -71,7 +71,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R2_TheMenuShowsProgressAndNameAndPlayTakesATypedName()
+    public void TheMenuShowsProgressAndNameAndPlayTakesATypedName()
     {
         Saved(d => { d.isTutorialFinished = true; d.currGameScore = 1; d.playerName = "Robin"; });
         Load("rabbit");
@@ -113,7 +113,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R3_ATapStartsTheRoundItsHeroesClockAndMusic()
+    public void ATapStartsTheRoundItsHeroesClockAndMusic()
     {
         Play(solo: false);
         Assert.True(m.isGameStarted && ui.gamestateGrp.activeSelf && m.bgmController.isPlaying);
@@ -132,7 +132,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R4_TheRadarNarrowsItsBandsAndSlowsThePlayerNearAHole()
+    public void TheRadarNarrowsItsBandsAndSlowsThePlayerNearAHole()
     {
         Play(solo: true);
         int haptics = MoreMountains.NiceVibrations.MMVibrationManager.hapticCount;
@@ -173,7 +173,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R5_AtAHoleThePlayerKneelsARabbitComesOutAndTheChaseStarts()
+    public void AtAHoleThePlayerKneelsARabbitComesOutAndTheChaseStarts()
     {
         Play(solo: true);
         WalkTo(hole);
@@ -220,7 +220,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R6_CatchingTheRabbitScoresAndHidesANewOne()
+    public void CatchingTheRabbitScoresAndHidesANewOne()
     {
         Play(solo: true);
         WalkTo(hole);
@@ -282,7 +282,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R7_TheScoreboardPutsTheLeaderFirstWithTheCrown()
+    public void TheScoreboardPutsTheLeaderFirstWithTheCrown()
     {
         Play(solo: false);
         heroes[2].catchRabbitNum = 2;
@@ -313,7 +313,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R8_TheClockTurnsRedThenTimeUpStopsTheRoundAndOpensTheResult()
+    public void TheClockTurnsRedThenTimeUpStopsTheRoundAndOpensTheResult()
     {
         Play(solo: true, inspector: mm => mm.roundTime = 6);
         Do("wait 2.05");
@@ -338,7 +338,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R9_TheResultCountsTheScoreUpAndContinueSetsUpANewRound()
+    public void TheResultCountsTheScoreUpAndContinueSetsUpANewRound()
     {
         Play(solo: true, inspector: mm => mm.roundTime = 1);
         data.currGameScore = 2;
@@ -384,7 +384,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R10_SettingsToggleMusicSoundAndVibrationAndAreSaved()
+    public void SettingsToggleMusicSoundAndVibrationAndAreSaved()
     {
         Play(solo: true);
         Do("press openSettingMenu", "toggle music", "toggle sound", "toggle vibrate");
@@ -399,7 +399,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R11_ShopCloseMoneyEffectAndScratch()
+    public void ShopCloseMoneyEffectAndScratch()
     {
         Play(solo: true, tap: false);
         ui.shopMenuGrp.SetActive(true);
@@ -414,7 +414,7 @@ public class RabbitTests : GameTest
     }
 
     [Fact]
-    public void R12_ProgressIsKeptBetweenRuns()
+    public void ProgressIsKeptBetweenRuns()
     {
         Load("rabbit");
         Assert.False(AudioListener.pause);
