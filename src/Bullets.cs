@@ -80,10 +80,10 @@ public class Bullets : MonoBehaviour {
                 if (speed < idleHeroGameManager.Instance.baseMinPitchPower) {
 					GetComponent<Rigidbody> ().isKinematic = false;
 				} else {
-					float temphurt = 1.0f;
+					float hurtRate = 1.0f;
                     if (c.gameObject.tag == "animalsHead")
                     {
-						temphurt = 3.0f;
+						hurtRate = 3.0f;
                     }
 					if (c.gameObject.GetComponentInParent<BehaviorDesigner.Runtime.Tactical.idleHuntMonsterController>() != null)
 					{
@@ -91,17 +91,17 @@ public class Bullets : MonoBehaviour {
                         // gameLevel is 1-based.
                         if (idleHeroGameManager.Instance.levelConfigs[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1].levelType == LEVEL_TYPE.TREASURE)
                         {
-                            idleHeroGameManager.Instance.addTreasureLevelReward(attrib.currAttack* temphurt);
+                            idleHeroGameManager.Instance.addTreasureLevelReward(attrib.currAttack* hurtRate);
                         }
                         else
 						{
-                            c.gameObject.GetComponentInParent<BehaviorDesigner.Runtime.Tactical.idleHuntMonsterController>().Damage((attrib.currAttack * temphurt));
+                            c.gameObject.GetComponentInParent<BehaviorDesigner.Runtime.Tactical.idleHuntMonsterController>().Damage(attrib.currAttack * hurtRate);
                         }
                     }
                     else if (c.gameObject.GetComponentInParent<monsterController>() != null && c.gameObject.GetComponentInParent<monsterController>().attrib.currLife > 0.0f)
                     {
-                        c.gameObject.GetComponentInParent<monsterController>().reduceMonsterLife(attrib.currAttack * temphurt);
-                        c.gameObject.GetComponentInParent<monsterController>().spawnTxtEffect(attrib.currAttack * temphurt, temphurt);
+                        c.gameObject.GetComponentInParent<monsterController>().reduceMonsterLife(attrib.currAttack * hurtRate);
+                        c.gameObject.GetComponentInParent<monsterController>().spawnTxtEffect(attrib.currAttack * hurtRate, hurtRate);
                     }
 
                     //reward handle
@@ -229,9 +229,9 @@ public class Bullets : MonoBehaviour {
 			}
 			time += Time.deltaTime;
 			// Vertical velocity at the current time, stepped once per frame.
-			float position = verticalSpeed - g * time;
+			float currVerticalSpeed = verticalSpeed - g * time;
 			transform.Translate (moveDirection.normalized * speed * Time.deltaTime , Space.World);
-			transform.Translate (Vector3.up * position * Time.deltaTime , Space.World);
+			transform.Translate (Vector3.up * currVerticalSpeed * Time.deltaTime , Space.World);
 			float tempAngle = -angle + angleSpeed * time;
 			transform.eulerAngles = new Vector3 (tempAngle , transform.eulerAngles.y , transform.eulerAngles.z);   
 		}

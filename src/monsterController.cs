@@ -95,14 +95,14 @@ public class monsterController : MonoBehaviour
         idleHeroGameManager.Instance.uiController.refreshGameStatusUI();
     }
 
-    public void spawnTxtEffect(float num,float isHead)
+    public void spawnTxtEffect(float num,float hurtRate)
     {
         float offset = 0.1f;
 
         Vector3 s = new Vector3(spawnTxtPos.position.x, spawnTxtPos.position.y + offset, spawnTxtPos.position.z);
         Transform t = null;
         // Only values above 1 pick the critical text, so exactly 1 shows normal text.
-        if (isHead > 1)
+        if (hurtRate > 1)
         {
             t = PoolBoss.Spawn(idleHeroGameManager.Instance.monsterDmgCriticalTxtEffect, s, idleHeroGameManager.Instance.monsterDmgCriticalTxtEffect.rotation, null);
         }
