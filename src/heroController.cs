@@ -14,7 +14,7 @@ public class heroController : MonoBehaviour
 	public GameObject handSpear;
 	public float currShotSpeed;
 	public idleHeroGameManager.heroAttrib attrib;
-	public bool isRunbacking;
+	public bool isRunning;
 	public bool isReachEnd;
 
 	public Vector3 heroBackOriPos;
@@ -67,7 +67,7 @@ public class heroController : MonoBehaviour
 	public void resetHeroStatus()
 	{
 		updateHeroStatus();
-		isRunbacking = false;
+		isRunning = false;
 		handSpear.SetActive(true);
 		// gameLevel is 1-based, so it must be at least 1 and no more than the number of level
 		// configs.
@@ -224,7 +224,6 @@ public class heroController : MonoBehaviour
 		// DOKill comes before the end check so an earlier move is always stopped even when the new
 		// run is refused.
 		transform.DOKill();
-		float baseValue = attrib.runSpeed;
 		if (isReachEnd)
 		{
 			return;
@@ -232,7 +231,7 @@ public class heroController : MonoBehaviour
 
 		// A speed-based move over a very long distance makes the hero run until a stop call or an
 		// end trigger kills the tween.
-		transform.DOBlendableMoveBy(new Vector3(0.0f, 0.0f, -999.0f), baseValue).SetSpeedBased();
+		transform.DOBlendableMoveBy(new Vector3(0.0f, 0.0f, -999.0f), attrib.runSpeed).SetSpeedBased();
 
 		heroAnimatior.SetBool("attackThrow", false);
 		heroAnimatior.SetBool("forwardRun", true);
@@ -240,8 +239,7 @@ public class heroController : MonoBehaviour
 		{
 			handSpear.SetActive(true);
 		}
-		// isRunbacking is set by both run directions, so it means running at all.
-		isRunbacking = true;
+		isRunning = true;
 
 	}
 
@@ -254,26 +252,25 @@ public class heroController : MonoBehaviour
 		transform.DOKill();
 		heroAnimatior.SetBool("forwardRun", false);
 
-		isRunbacking = false;
+		isRunning = false;
 	}
 
 	public void backwardStart()
 	{
 		transform.DOKill();
-		float baseValue = attrib.runSpeed;
 		if (isReachEnd)
 		{
 			return;
 		}
 
-		transform.DOBlendableMoveBy(new Vector3(0.0f, 0.0f, 999.0f), baseValue).SetSpeedBased();
+		transform.DOBlendableMoveBy(new Vector3(0.0f, 0.0f, 999.0f), attrib.runSpeed).SetSpeedBased();
 		heroAnimatior.SetBool("attackThrow", false);
 		heroAnimatior.SetBool("backRun", true);
 		if (attrib.currSpearNum > 0) 
 		{
 			handSpear.SetActive(true);
 		}
-		isRunbacking = true;
+		isRunning = true;
 	}
 
 	public void backwardStop()
@@ -284,7 +281,7 @@ public class heroController : MonoBehaviour
 		}
 		transform.DOKill();
 		heroAnimatior.SetBool("backRun", false);
-		isRunbacking = false;
+		isRunning = false;
 	}
 
 	public void reduceHeroLife(float damage)
