@@ -299,7 +299,7 @@ public class UIController : MonoBehaviour
                 idleHeroGameManager.Instance.gameStutasData.gameData.currGameScore = idleHeroGameManager.Instance.rabbitLevelScore[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1];
  
             }
-            mainMunGrp.transform.Find("progressBarMain/progress").gameObject.GetComponent<Image>().fillAmount = (float)(idleHeroGameManager.Instance.gameStutasData.gameData.currGameScore)/(float)(idleHeroGameManager.Instance.rabbitLevelScore[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1]);
+            mainMunGrp.transform.Find("progressBarMain/progress").gameObject.GetComponent<Image>().fillAmount = (float)idleHeroGameManager.Instance.gameStutasData.gameData.currGameScore/idleHeroGameManager.Instance.rabbitLevelScore[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1];
             mainMunGrp.transform.Find("progressBarMain/progressNum").gameObject.GetComponent<TextMeshProUGUI>().text = idleHeroGameManager.Instance.gameStutasData.gameData.currGameScore.ToString()+"/"+ idleHeroGameManager.Instance.rabbitLevelScore[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1].ToString();
             mainMunGrp.transform.Find("progressBarMain/levelBg/levelNum").gameObject.GetComponent<TextMeshProUGUI>().text = idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel.ToString();
 
@@ -493,7 +493,7 @@ public class UIController : MonoBehaviour
                 // lastScoreNum and then steps it by 1 until it reaches currGameScore, which
                 // cancels the repeat. For example, going from 3 to 8 takes five ticks, about half
                 // a second.
-                resultMenu.transform.Find("progressBar/progress").gameObject.GetComponent<Image>().fillAmount = (float)(idleHeroGameManager.Instance.lastScoreNum) / (float)(idleHeroGameManager.Instance.rabbitLevelScore[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1]);
+                resultMenu.transform.Find("progressBar/progress").gameObject.GetComponent<Image>().fillAmount = (float)idleHeroGameManager.Instance.lastScoreNum / idleHeroGameManager.Instance.rabbitLevelScore[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1];
                 resultMenu.transform.Find("progressBar/progressNum").gameObject.GetComponent<TextMeshProUGUI>().text = idleHeroGameManager.Instance.lastScoreNum.ToString() + "/" + idleHeroGameManager.Instance.rabbitLevelScore[idleHeroGameManager.Instance.gameStutasData.gameData.gameLevel - 1].ToString();
                 if (idleHeroGameManager.Instance.lastScoreNum < idleHeroGameManager.Instance.gameStutasData.gameData.currGameScore)
                 {
