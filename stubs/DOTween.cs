@@ -107,7 +107,7 @@ namespace DG.Tweening
             });
 
         /// <summary>Turns to face a point; with an axis constraint only that axis of the rotation turns.</summary>
-        public static Tweener DOLookAt(this Transform target, Vector3 towards, float duration, AxisConstraint axisConstraint = AxisConstraint.None, Vector3? up = null)
+        public static Tweener DOLookAt(this Transform target, Vector3 towards, float duration, AxisConstraint axisConstraint = AxisConstraint.None)
         {
             Quaternion start = default, end = default;
             return DOTweenTicker.Add(new Tweener
@@ -119,7 +119,7 @@ namespace DG.Tweening
                     Vector3 s = start.eulerAngles, l = Quaternion.LookRotation(towards - target.position).eulerAngles;
                     end = Quaternion.Euler(
                         axisConstraint == AxisConstraint.None ? l.x : s.x,
-                        axisConstraint == AxisConstraint.None || axisConstraint == AxisConstraint.Y ? l.y : s.y,
+                        l.y,
                         axisConstraint == AxisConstraint.None ? l.z : s.z);
                 },
                 apply = (_, e) => target.rotation = Quaternion.Slerp(start, end, e),
